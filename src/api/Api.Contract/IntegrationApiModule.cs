@@ -1,0 +1,5 @@
+using ServiceRegister;
+
+namespace CYVITIX.Integration.Api.Contract;
+
+public class IntegrationApiModule : IModule;
