@@ -10,11 +10,11 @@ namespace CYVITIX.Integration.Api.Contract.Models;
 public sealed record UpsertCrmLookupConfigsRequest
 {
     [DataMember(Order = 1)]
-    public string TenantCode { get; init; } = string.Empty;
+    public string TenantCode { get; set; } = string.Empty;
 
     [DataMember(Order = 2)]
-    public System.Guid ConnectionId { get; init; }
+    public System.Guid ConnectionId { get; set; }
 
     [DataMember(Order = 3)]
-    public List<CrmLookupObjectConfigDto> Items { get; init; } = new();
+    public List<CrmLookupObjectConfigDto> Items { get; set; } = new();
 }

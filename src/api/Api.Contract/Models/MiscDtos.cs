@@ -5,14 +5,6 @@ using System.Runtime.Serialization;
 namespace CYVITIX.Integration.Api.Contract.Models
 {
     [DataContract]
-    public sealed class UpsertCrmLookupConfigsRequest
-    {
-        [DataMember(Order = 1)] public string TenantCode { get; set; } = string.Empty;
-        [DataMember(Order = 2)] public Guid ConnectionId { get; set; }
-        [DataMember(Order = 3)] public List<CrmLookupObjectConfigDto> Items { get; set; } = new();
-    }
-
-    [DataContract]
     public sealed class UpsertPreferencesRequest
     {
         [DataMember(Order = 1)] public string TenantCode { get; set; } = string.Empty;
