@@ -56,6 +56,7 @@ public sealed class IntegrationMarketplaceTests : IClassFixture<GatewayFixture>
         const string tenant = "tenant-oauth";
         var start = await Read<OAuthStartResponse>(await Send(HttpMethod.Post, "/oauth/start",
             new { tenantCode = tenant, integrationCode = "salesforce", redirectUri = "https://portal.example/done", displayName = "Sales" }));
+        Assert.False(start.PkceRequired);
         var query = QueryHelpers.ParseQuery(new Uri(start.AuthorizationUrl!).Query);
         Assert.Equal(start.State, query["state"]);
         Assert.Equal($"http://localhost/{GatewayFixture.Route}/oauth/callback", query["redirect_uri"]);
@@ -113,7 +114,14 @@ public sealed class IntegrationMarketplaceTests : IClassFixture<GatewayFixture>
         var subscriptions = await Get<SubscriptionListResponse>($"/connections/{connection.Id}/subscriptions", "tenant-subs");
         Assert.Equal(["call.ended"], subscriptions.EventTypes);
         Assert.Equal("call.ended", Assert.Single(subscriptions.Catalog).EventType);
-        Assert.Equal(2, subscriptions.Subscriptions.Count);
+        Assert.False(subscriptions.Subscriptions.Single(e => e.EventType == "call.created").Enabled);
+
+        await Put($"/connections/{connection.Id}/subscriptions", new
+        {
+            subscriptions = new[] { new { eventType = "call.created", enabled = true }, new { eventType = "call.ended", enabled = false } }
+        }, "tenant-subs");
+        subscriptions = await Get<SubscriptionListResponse>($"/connections/{connection.Id}/subscriptions", "tenant-subs");
+        Assert.Equal(["call.created"], subscriptions.EventTypes);
     }
 
     [Fact]
@@ -129,14 +137,16 @@ public sealed class IntegrationMarketplaceTests : IClassFixture<GatewayFixture>
         var connection = await ConnectZoho("tenant-activity");
         await Put($"/connections/{connection.Id}/crm-activity-configs", new
         {
-            items = new[] { new { kind = 1, targetObjectName = "Emails", fieldMappings = new[] { new { targetField = "Subject", sourceField = "{{phoneNumber}}" } } } }
+            items = new[] { new { kind = 1, targetObjectName = "Emails", enabled = false, fieldMappings = new[] { new { targetField = "Subject", sourceField = "{{phoneNumber}}", skipIfEmpty = false } } } }
         }, "tenant-activity");
 
         var configs = await Get<CrmActivityConfigListResponse>($"/connections/{connection.Id}/crm-activity-configs", "tenant-activity");
         var saved = Assert.Single(configs.Items);
-        Assert.Equal((1, "Emails"), (saved.Kind, saved.TargetObjectName));
+        Assert.Equal((1, "Emails", false), (saved.Kind, saved.TargetObjectName, saved.Enabled));
         Assert.NotNull(saved.Id);
-        Assert.NotNull(Assert.Single(saved.FieldMappings).Id);
+        var mapping = Assert.Single(saved.FieldMappings);
+        Assert.NotNull(mapping.Id);
+        Assert.False(mapping.SkipIfEmpty);
         Assert.Equal("Calls", Assert.Single(configs.Defaults).TargetObjectName);
         Assert.Contains(configs.SourceFields, f => f.Key == "phoneNumber");
     }
@@ -147,14 +157,16 @@ public sealed class IntegrationMarketplaceTests : IClassFixture<GatewayFixture>
         var connection = await ConnectZoho("tenant-lookup");
         await Put($"/connections/{connection.Id}/crm-lookup-configs", new
         {
-            items = new[] { new { objectName = "Leads", priority = 2, phoneFields = new[] { new { fieldName = "Mobile" } } } }
+            items = new[] { new { objectName = "Leads", kind = 0, enabled = false, priority = 2, strategy = 0, phoneFields = new[] { new { fieldName = "Mobile", matchMode = 0 } } } }
         }, "tenant-lookup");
 
         var configs = await Get<CrmLookupConfigListResponse>($"/connections/{connection.Id}/crm-lookup-configs", "tenant-lookup");
         var saved = Assert.Single(configs.Items);
-        Assert.Equal(("Leads", 2), (saved.ObjectName, saved.Priority));
+        Assert.Equal(("Leads", 0, false, 2, 0), (saved.ObjectName, saved.Kind, saved.Enabled, saved.Priority, saved.Strategy));
         Assert.NotNull(saved.Id);
-        Assert.NotNull(Assert.Single(saved.PhoneFields).Id);
+        var phoneField = Assert.Single(saved.PhoneFields);
+        Assert.NotNull(phoneField.Id);
+        Assert.Equal(0, phoneField.MatchMode);
         Assert.Equal("Contacts", Assert.Single(configs.Defaults).ObjectName);
     }
 

@@ -167,7 +167,7 @@ public sealed class OAuthStartResponse
     /// <summary>True when the client channel mandates PKCE (Mobile, Cloud+ per
     /// docs/auth-architecture.md — Cloud+ also uses provider-declared shared public clients
     /// like zohols); the portal must send a challenge on OAuthStartRequest.</summary>
-    [DataMember(Order = 5)]
+    [DataMember(Order = 5, IsRequired = true)]
     public bool PkceRequired { get; set; } = true;
 
     [DataMember(Order = 4)]

@@ -79,7 +79,7 @@ public sealed class CrmActivityConfigDto
     [DataMember(Order = 3)]
     public string TargetObjectName { get; set; } = string.Empty;
 
-    [DataMember(Order = 4)]
+    [DataMember(Order = 4, IsRequired = true)]
     public bool Enabled { get; set; } = true;
 
     /// <summary>0 = unmatched only (default), 1 = always log.</summary>
@@ -89,7 +89,7 @@ public sealed class CrmActivityConfigDto
     [DataMember(Order = 6)]
     public string? FallbackRemoteOwnerId { get; set; }
 
-    [DataMember(Order = 7)]
+    [DataMember(Order = 7, IsRequired = true)]
     public bool WriteWhenUnmatched { get; set; } = true;
 
     [DataMember(Order = 8)]
@@ -133,7 +133,7 @@ public sealed class CrmFieldMappingDto
     [DataMember(Order = 6)]
     public string? ConstantValue { get; set; }
 
-    [DataMember(Order = 7)]
+    [DataMember(Order = 7, IsRequired = true)]
     public bool Enabled { get; set; } = true;
 
     /// <summary>
@@ -141,7 +141,7 @@ public sealed class CrmFieldMappingDto
     /// are unresolved (default). False writes the empty value through — the dialect
     /// deletes the row / removes the field when present, stays silent when absent.
     /// </summary>
-    [DataMember(Order = 8)]
+    [DataMember(Order = 8, IsRequired = true)]
     public bool SkipIfEmpty { get; set; } = true;
 
     [DataMember(Order = 9)]

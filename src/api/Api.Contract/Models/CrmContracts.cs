@@ -41,20 +41,20 @@ public sealed class CrmLookupObjectConfigDto
     public string ObjectName { get; set; } = string.Empty;
 
     /// <summary>0 = Contact, 1 = Lead.</summary>
-    [DataMember(Order = 3)]
+    [DataMember(Order = 3, IsRequired = true)]
     public int Kind { get; set; } = 1;
 
-    [DataMember(Order = 4)]
+    [DataMember(Order = 4, IsRequired = true)]
     public bool Enabled { get; set; } = true;
 
-    [DataMember(Order = 5)]
+    [DataMember(Order = 5, IsRequired = true)]
     public int Priority { get; set; } = 1;
 
     /// <summary>0 = PhoneIncrementalVariants (Zoho), 1 = ExactPhoneOnly (Salesforce).</summary>
-    [DataMember(Order = 6)]
+    [DataMember(Order = 6, IsRequired = true)]
     public int Strategy { get; set; } = 1;
 
-    [DataMember(Order = 7)]
+    [DataMember(Order = 7, IsRequired = true)]
     public bool StopOnMatch { get; set; } = true;
 
     [DataMember(Order = 8)]
@@ -86,15 +86,15 @@ public sealed class CrmLookupFieldConfigDto
     [DataMember(Order = 2)]
     public string FieldName { get; set; } = string.Empty;
 
-    [DataMember(Order = 3)]
+    [DataMember(Order = 3, IsRequired = true)]
     public int Priority { get; set; } = 1;
 
-    [DataMember(Order = 4)]
+    [DataMember(Order = 4, IsRequired = true)]
     public int MatchMode { get; set; } = 1;
 
     [DataMember(Order = 5)]
     public int Normalization { get; set; }
 
-    [DataMember(Order = 6)]
+    [DataMember(Order = 6, IsRequired = true)]
     public bool UseForLookup { get; set; } = true;
 }

@@ -13,10 +13,10 @@ public sealed class HistoryListRequest
     [DataMember(Order = 2)]
     public Guid ConnectionId { get; set; }
 
-    [DataMember(Order = 3)]
+    [DataMember(Order = 3, IsRequired = true)]
     public int Page { get; set; } = 1;
 
-    [DataMember(Order = 4)]
+    [DataMember(Order = 4, IsRequired = true)]
     public int PageSize { get; set; } = 20;
 
     [DataMember(Order = 5)]

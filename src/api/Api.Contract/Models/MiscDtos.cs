@@ -71,7 +71,7 @@ namespace CYVITIX.Integration.Api.Contract.Models
     public sealed class UsageTimeSeriesRequest
     {
         [DataMember(Order = 1)] public string? TenantCode { get; set; }
-        [DataMember(Order = 2)] public int Days { get; set; } = 90;
+        [DataMember(Order = 2, IsRequired = true)] public int Days { get; set; } = 90;
     }
 
     [DataContract]
@@ -94,7 +94,7 @@ namespace CYVITIX.Integration.Api.Contract.Models
     public sealed class WebhookEventCatalogEntryDto
     {
         [DataMember(Order = 1)] public string EventType { get; set; } = string.Empty;
-        [DataMember(Order = 2)] public int Version { get; set; } = 1;
+        [DataMember(Order = 2, IsRequired = true)] public int Version { get; set; } = 1;
         [DataMember(Order = 3)] public List<WebhookPayloadFieldDto> Fields { get; set; } = new();
         [DataMember(Order = 4)] public string DefaultPayloadTemplateJson { get; set; } = "{}";
     }

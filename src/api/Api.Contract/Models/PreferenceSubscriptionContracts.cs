@@ -60,10 +60,10 @@ public sealed class SubscriptionEntryDto
     [DataMember(Order = 1)]
     public string EventType { get; set; } = string.Empty;
 
-    [DataMember(Order = 2)]
+    [DataMember(Order = 2, IsRequired = true)]
     public int EventVersion { get; set; } = 1;
 
-    [DataMember(Order = 3)]
+    [DataMember(Order = 3, IsRequired = true)]
     public bool Enabled { get; set; } = true;
 
     [DataMember(Order = 4)]
