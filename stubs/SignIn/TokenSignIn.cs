@@ -12,7 +12,7 @@ namespace CYVITIX.SignIn.Stub;
 
 public sealed class TokenSignInHandler : AuthenticationHandler<AuthenticationSchemeOptions>
 {
-    public const string Scheme = "Bearer";
+    public const string SchemeName = "Bearer";
 
     private readonly IConfiguration _configuration;
 
@@ -28,14 +28,14 @@ public sealed class TokenSignInHandler : AuthenticationHandler<AuthenticationSch
         if (string.IsNullOrEmpty(token) || Request.Headers.Authorization.ToString() != $"Bearer {token}")
             return Task.FromResult(AuthenticateResult.NoResult());
 
-        var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, "portal") }, Scheme);
-        return Task.FromResult(AuthenticateResult.Success(new AuthenticationTicket(new ClaimsPrincipal(identity), Scheme)));
+        var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, "portal") }, SchemeName);
+        return Task.FromResult(AuthenticateResult.Success(new AuthenticationTicket(new ClaimsPrincipal(identity), SchemeName)));
     }
 }
 
 public static class TokenSignInExtensions
 {
     public static AuthenticationBuilder AddTokenSignIn(this IServiceCollection services) =>
-        services.AddAuthentication(TokenSignInHandler.Scheme)
-            .AddScheme<AuthenticationSchemeOptions, TokenSignInHandler>(TokenSignInHandler.Scheme, null);
+        services.AddAuthentication(TokenSignInHandler.SchemeName)
+            .AddScheme<AuthenticationSchemeOptions, TokenSignInHandler>(TokenSignInHandler.SchemeName, null);
 }
