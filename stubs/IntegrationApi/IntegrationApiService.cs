@@ -411,7 +411,8 @@ public sealed class IntegrationApiService : IIntegrationApiService
 
     private static UsageJobWindowDto JobWindow(List<HistoryItemDto> jobs, TimeSpan window)
     {
-        var recent = jobs.Where(j => j.CreatedAt >= DateTime.UtcNow - window).ToList();
+        var since = DateTime.UtcNow - window;
+        var recent = jobs.Where(j => j.CreatedAt >= since).ToList();
         return new UsageJobWindowDto
         {
             Total = recent.Count,
