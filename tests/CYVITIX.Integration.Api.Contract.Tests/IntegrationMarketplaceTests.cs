@@ -239,7 +239,7 @@ public sealed class IntegrationMarketplaceTests : IClassFixture<GatewayFixture>
     {
         var path = $"/connections/{SeedConnection}/available-event-types";
         Assert.Empty((await Get<SubscriptionListResponse>(path, "someone-else")).EventTypes);
-        Assert.Equal(3, (await Get<SubscriptionListResponse>($"{path}?tenantCodeQuery=__platform__", "someone-else")).EventTypes.Count);
+        Assert.Equal(3, (await Get<SubscriptionListResponse>($"{path}?tenantCode=__platform__", "someone-else")).EventTypes.Count);
     }
 
     [Fact]

@@ -400,7 +400,7 @@ public class IntegrationMarketplaceController : ApiController
     public async Task<IActionResult> GetAvailableSubscriptionEventTypes(
         Guid connectionId,
         [FromHeader(Name = "X-Tenant-Code")] string? tenantCode,
-        [FromQuery] string? tenantCodeQuery,
+        [FromQuery(Name = "tenantCode")] string? tenantCodeQuery,
         CancellationToken cancellationToken)
     {
         var service = await GetServiceOrUnavailableAsync(cancellationToken);
