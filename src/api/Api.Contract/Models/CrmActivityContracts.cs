@@ -137,7 +137,7 @@ public sealed class CrmFieldMappingDto
     public bool Enabled { get; set; } = true;
 
     /// <summary>
-    /// CRM-SKIP-OPTIONAL-TOGGLE: resolve to empty when the source is empty or placeholders
+    /// Resolve to empty when the source is empty or placeholders
     /// are unresolved (default). False writes the empty value through — the dialect
     /// deletes the row / removes the field when present, stays silent when absent.
     /// </summary>

@@ -75,7 +75,7 @@ public sealed class CrmLookupObjectConfigDto
     public int Condition { get; set; }
 }
 
-/// <summary>One field :PhoneCondition match list. Normalization: 0=Raw 1=Digits 2=EnglishDigits
+/// <summary>One field of a PhoneFields match list. Normalization: 0=Raw 1=Digits 2=EnglishDigits
 /// 3=RightSevenDigits. MatchMode: 0=Equals 1=EndsWith 2=Contains.</summary>
 [DataContract]
 public sealed class CrmLookupFieldConfigDto
